@@ -108,9 +108,8 @@ namespace CALMENO.Strategies.ShortRSIMeanReversionStrategy
             _entryIndex = ExitNumberOfBars;
 
             var side = direction == OrderDirection.Long ? OrderAction.Buy : OrderAction.SellShort;
-            var size = PositionSize;
 
-            ExecuteMarketOrder(side, size, comment: comment);
+            ExecuteMarketOrder(side, PositionSize, comment: comment);
         }
     }
 }
