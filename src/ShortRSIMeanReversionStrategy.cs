@@ -30,7 +30,7 @@ namespace CALMENO.Strategies.ShortRSIMeanReversionStrategy
 
         private RelativeStrengthIndex _rsi_entry;
         private RelativeStrengthIndex _rsi_exit;
-        private int _entryIndex;
+        private int _barsToExit;
 
         public ShortRSIMeanReversionStrategy()
         {
@@ -72,9 +72,9 @@ namespace CALMENO.Strategies.ShortRSIMeanReversionStrategy
 
             // Counts down one per bar while short, so ExitNumberOfBars = 5 reaches 0 on the fifth
             // bar after entry and triggers the time exit below.
-            if (Position?.Direction == OrderDirection.Short && _entryIndex > 0)
+            if (Position?.Direction == OrderDirection.Short && _barsToExit > 0)
             {
-                _entryIndex--;
+                _barsToExit--;
             }
 
             // Crossing above means the previous value was at or below the level and the current
@@ -89,10 +89,10 @@ namespace CALMENO.Strategies.ShortRSIMeanReversionStrategy
                 {
                     ClosePosition("Exit RSI Mean Reversion");
                     // Resetting here stops the count from carrying over into the next trade.
-                    _entryIndex = 0;
+                    _barsToExit = 0;
                 }
             }
-            else if (Position?.Direction == OrderDirection.Short && _entryIndex == 0)
+            else if (Position?.Direction == OrderDirection.Short && _barsToExit == 0)
             {
                 ClosePosition("Exit RSI Mean Reversion Bars");
             }
@@ -105,7 +105,7 @@ namespace CALMENO.Strategies.ShortRSIMeanReversionStrategy
 
             // Restarts the countdown for the new position; with ExitNumberOfBars = 0 the bar exit
             // happens on the next bar without an RSI cross.
-            _entryIndex = ExitNumberOfBars;
+            _barsToExit = ExitNumberOfBars;
 
             var side = direction == OrderDirection.Long ? OrderAction.Buy : OrderAction.SellShort;
 
